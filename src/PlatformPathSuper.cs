@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlatformPathSuper : MonoBehaviour
+{
+    public GameObject start;
+    public GameObject end;
+}
