@@ -1,0 +1,6 @@
+using Unity.Netcode;
+
+// Marks the networked item inside a plug.
+public class ItemNetwork : NetworkBehaviour
+{
+}
