@@ -25,8 +25,11 @@ namespace UnityEngine
         public Vector3 center => (min + max) * 0.5f;
         public Vector3 size => max - min;
 
+        /// <summary>Strictly inside, by more than a contact offset.</summary>
         public bool Contains(Vector3 p) =>
-            p.x > min.x && p.x < max.x && p.y > min.y && p.y < max.y && p.z > min.z && p.z < max.z;
+            p.x > min.x + Skin && p.x < max.x - Skin && p.y > min.y + Skin && p.y < max.y - Skin && p.z > min.z + Skin && p.z < max.z - Skin;
+
+        const float Skin = 1e-4f;
 
         public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
 
@@ -196,7 +199,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            All().Where(c => Accepts(c, layerMask, queryTriggerInteraction) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+            All().Where(c => Accepts(c, layerMask, queryTriggerInteraction) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude < radius * radius).ToArray();
 
         public static bool CheckSphere(Vector3 position, float radius,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
