@@ -22,7 +22,7 @@ namespace UnityEngine
         {
             ["tab"] = KeyCode.Tab, ["space"] = KeyCode.Space, ["left shift"] = KeyCode.LeftShift, ["leftshift"] = KeyCode.LeftShift,
             ["left ctrl"] = KeyCode.LeftControl, ["leftctrl"] = KeyCode.LeftControl, ["escape"] = KeyCode.Escape, ["return"] = KeyCode.Return,
-            ["enter"] = KeyCode.Return,
+            ["enter"] = KeyCode.Return, ["shift"] = KeyCode.LeftShift, ["ctrl"] = KeyCode.LeftControl,
         };
 
         /// <summary>"tab", "left shift", "w", or an Input System key name such as "leftShift".</summary>

@@ -35,7 +35,7 @@ namespace UnityEngine
 
         internal Bounds Expanded(float r) => new Bounds { min = min - Vector3.one * r, max = max + Vector3.one * r };
 
-        internal bool Overlaps(Bounds o) =>
+        public bool Intersects(Bounds o) =>
             min.x < o.max.x && max.x > o.min.x && min.y < o.max.y && max.y > o.min.y && min.z < o.max.z && max.z > o.min.z;
     }
 
@@ -262,7 +262,7 @@ namespace UnityEngine
                 {
                     Bounds a = mine.bounds, b = other.bounds;
                     a.min += total; a.max += total;
-                    if (!a.Overlaps(b)) continue;
+                    if (!a.Intersects(b)) continue;
                     Vector3 best = Vector3.zero;
                     float bestDepth = float.MaxValue;
                     for (int axis = 0; axis < 3; axis++)
@@ -288,7 +288,7 @@ namespace UnityEngine
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra != null && ra == rb) continue;
                     if (ra != null && !ra.detectCollisions || rb != null && !rb.detectCollisions) continue;
-                    if (a.bounds.Overlaps(b.bounds)) now.Add(a.instanceId < b.instanceId ? (a, b) : (b, a));
+                    if (a.bounds.Intersects(b.bounds)) now.Add(a.instanceId < b.instanceId ? (a, b) : (b, a));
                 }
             foreach (var pair in now.Where(p => !touching.Contains(p)).ToList())
             {
