@@ -11,16 +11,23 @@ public class EnvironmentTests
     [Fact]
     public void Job13_HudShowsMoneyFrameRateAndSpeedWhenTheSettingsTurnThemOn()
     {
-        Engine.Start();
-        Assert.Null(GameObject.Find("Fps"));
+        Engine.Fresh();
         PlayerPrefs.SetInt("SpeedCounter", 1);
-        PlayerPrefs.SetInt("FpsCounter", 1);
         MainScene scene = MainScene.Build();
+        EngineLoop.Run(0.3f);
         Gamecontroller.Singleton.money = 12;
         scene.player.GetComponent<Rigidbody>().isKinematic = true;
         scene.player.GetComponent<Rigidbody>().linearVelocity = new Vector3(3f, 0f, 4.2f);
-        EngineLoop.Run(0.5f);
-        Assert.Equal(("12", "50", "5"), (Text("Money"), Text("Fps"), Text("Speed")));
+        EngineLoop.Run(0.2f);
+        Assert.Equal(("12", "5"), (Text("Money"), Text("Speed")));
+        Assert.Null(GameObject.Find("Fps"));
+
+        PlayerPrefs.SetInt("FpsCounter", 1);
+        var ui = scene.hud.GetComponent<UIController>();
+        ui.enabled = false;
+        ui.enabled = true;
+        EngineLoop.Run(0.2f);
+        Assert.Equal("50", Text("Fps"));
     }
 
     [Fact]

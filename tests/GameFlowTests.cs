@@ -17,7 +17,18 @@ public class GameFlowTests
         MainScene scene = MainScene.Build();
         var spawner = MainScene.Child(scene.biomePrefab, "Spawner").AddComponent<SuperRandomSpawner>();
         spawner.transform.localPosition = new Vector3(40f, 0f, 0f);
-        spawner.prefabs = new[] { MainScene.BiomePrefab("Forest") };
+        spawner.platformPathLinkerStart = MainScene.Child(scene.biomePrefab, "Path to the forest");
+        spawner.platformPathLinkerStart.transform.localPosition = new Vector3(6f, 1f, 0f);
+        GameObject forest = MainScene.BiomePrefab("Forest");
+        var linker = forest.AddComponent<PlatformPathLinker>();
+        linker.point = MainScene.Child(forest, "Path end");
+        linker.point.transform.localPosition = new Vector3(-7f, 1f, 0f);
+        spawner.spawnPool = ScriptableObject.CreateInstance<SuperSpawnPool>();
+        spawner.spawnPool.entries = new System.Collections.Generic.List<SuperSpawnEntry> { new SuperSpawnEntry { prefabVariants = new() { forest }, maxSpawns = 1 } };
+        var shared = MainScene.Child(forest, "Shared crate").AddComponent<NetworkInitializer>();
+        shared.multiPrefab = EngineLoop.Prefab("Crate");
+        shared.multiPrefab.AddComponent<Unity.Netcode.NetworkObject>();
+        shared.multiPrefab.AddComponent<Rigidbody>().isKinematic = true;
         EngineLoop.Run(1f);
 
         var biomes = Object.FindObjectsByType<SuperBiome>(FindObjectsSortMode.InstanceID);
@@ -31,6 +42,13 @@ public class GameFlowTests
             Assert.Equal(path.start.transform.position, platforms.GetChild(0).position);
             Assert.Equal(path.end.transform.position, platforms.GetChild(platforms.childCount - 1).position);
         }
+
+        Transform linked = biomes[1].transform.GetChild(biomes[1].transform.childCount - 2);
+        Assert.Equal(new Vector3(6f, 1f, 0f), linked.GetChild(0).position);
+        Assert.Equal(new Vector3(33f, 1f, 0f), linked.GetChild(linked.childCount - 1).position);
+        Transform crate = GameObject.Find("Crate(Clone)").transform;
+        Assert.Null(crate.GetComponent<Unity.Netcode.NetworkObject>());
+        Assert.False(crate.GetComponent<Rigidbody>().isKinematic);
 
         Vector3 respawn = biomes[0].respawnPoint.transform.position, player = scene.player.transform.position;
         Assert.Equal(respawn, Gamecontroller.Singleton.currentRespawnPoint);
