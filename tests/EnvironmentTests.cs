@@ -158,11 +158,12 @@ public class EnvironmentTests
         neon.flickerSource = Engine.Add<AudioSource>("Flicker", go);
         neon.flickerClips = new[] { AudioClip.Create("Zap", 100, 1, 100, false) };
         go.SetActive(true);
-        float lowest = 2f;
-        for (int f = 0; f < 400; f++) { EngineLoop.Frame(); lowest = Mathf.Min(lowest, light.intensity); }
-        Assert.True(lowest < 2f && neon.flickerSource.oneShotCount > 0);
-        light.enabled = false;
         EngineLoop.Frame();
+        Assert.True(neon.buzzSource.isPlaying);
+        while (neon.flickerSource.oneShotCount == 0) EngineLoop.Frame(); // a flicker burst starts
+        Assert.True(light.intensity < 2f);
+        light.enabled = false; // during the burst
+        EngineLoop.Run(0.4f);
         Assert.False(neon.buzzSource.isPlaying);
         light.enabled = true;
         EngineLoop.Frame();

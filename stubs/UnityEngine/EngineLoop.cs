@@ -350,7 +350,6 @@ namespace UnityEngine
                 clone.components.Add(copy);
                 map[c] = copy;
             }
-            CopyFields(source.transform, clone.transform, map);
             foreach (Transform child in source.transform.children)
                 CloneTree(child.gameObject, map).transform.SetParentSilently(clone.transform);
             return clone;
