@@ -121,7 +121,7 @@ public class PhysicsJobsTests
         GameObject container = BirdManager.SpawnBirds(zone);
         Assert.Equal(5, container.transform.childCount);
         foreach (Transform b in container.transform)
-            Assert.True(Mathf.Abs(b.position.x) <= 5f && Mathf.Abs(b.position.y - 20f) <= 1f && Mathf.Abs(b.position.z) <= 5f);
+            Assert.True(System.Math.Abs(b.position.x) <= 5f && System.Math.Abs(b.position.y - 20f) <= 1f && System.Math.Abs(b.position.z) <= 5f);
 
         Transform first = container.transform.GetChild(0);
         Animator anim = first.GetComponent<Animator>();

@@ -214,12 +214,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine c in coroutines)
-                if (c.owner == owner) c.stopped = true;
-        }
-
         static void Step(Coroutine coroutine)
         {
             if (coroutine.finished || coroutine.stopped || coroutine.owner.destroyed) return;

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, Tab, Space, LeftShift, LeftControl, Escape, Return,
+        None, Tab, Space, LeftShift, LeftControl,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
     }
 
@@ -21,8 +21,7 @@ namespace UnityEngine
         static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode>
         {
             ["tab"] = KeyCode.Tab, ["space"] = KeyCode.Space, ["left shift"] = KeyCode.LeftShift, ["leftshift"] = KeyCode.LeftShift,
-            ["left ctrl"] = KeyCode.LeftControl, ["leftctrl"] = KeyCode.LeftControl, ["escape"] = KeyCode.Escape, ["return"] = KeyCode.Return,
-            ["enter"] = KeyCode.Return, ["shift"] = KeyCode.LeftShift, ["ctrl"] = KeyCode.LeftControl,
+            ["left ctrl"] = KeyCode.LeftControl, ["leftctrl"] = KeyCode.LeftControl, ["shift"] = KeyCode.LeftShift, ["ctrl"] = KeyCode.LeftControl,
         };
 
         /// <summary>"tab", "left shift", "w", or an Input System key name such as "leftShift".</summary>

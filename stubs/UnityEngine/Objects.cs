@@ -203,8 +203,6 @@ namespace UnityEngine
             if (routine != null) routine.stopped = true;
         }
 
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
-
         public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
 
         IEnumerator InvokeLater(string methodName, float time)
@@ -260,7 +258,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public Transform root => parentTransform == null ? this : parentTransform.root;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -329,8 +326,6 @@ namespace UnityEngine
             Vector3 unrotated = Quaternion.Inverse(localRotation) * (point - localPosition);
             return new Vector3(unrotated.x / localScale.x, unrotated.y / localScale.y, unrotated.z / localScale.z);
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         public void Rotate(float xAngle, float yAngle, float zAngle) =>
             localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);

@@ -16,14 +16,11 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider?.transform;
     }
 
     public struct Bounds
     {
         public Vector3 min, max;
-        public Vector3 center => (min + max) * 0.5f;
-        public Vector3 size => max - min;
 
         /// <summary>Strictly inside, by more than a contact offset.</summary>
         public bool Contains(Vector3 p) =>
