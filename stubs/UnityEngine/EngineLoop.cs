@@ -62,7 +62,7 @@ namespace UnityEngine
             }
 
             foreach (Coroutine coroutine in coroutines.ToList()) Step(coroutine);
-            coroutines.RemoveAll(c => c.finished || c.stopped);
+            coroutines.RemoveAll(c => c.finished || c.stopped || c.owner.destroyed);
 
             foreach (Object obj in destroyQueue.ToList()) DestroyNow(obj);
             destroyQueue.Clear();
@@ -269,15 +269,8 @@ namespace UnityEngine
                 if (component.awoken) Send(component, "OnDestroy");
                 component.destroyed = true;
                 component.owner.components.Remove(component);
-                StopCoroutinesOf(component);
             }
             else obj.destroyed = true;
-        }
-
-        static void StopCoroutinesOf(Component component)
-        {
-            foreach (Coroutine c in coroutines)
-                if (c.owner == component) c.stopped = true;
         }
 
         static void MarkDestroyed(GameObject root)
@@ -287,8 +280,6 @@ namespace UnityEngine
                 foreach (Component c in go.components) c.destroyed = true;
                 go.destroyed = true;
                 scene.Remove(go);
-                foreach (Coroutine c in coroutines)
-                    if (c.owner.owner == go) c.stopped = true;
             }
         }
 
