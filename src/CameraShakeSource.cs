@@ -28,6 +28,8 @@ public class CameraShakeSource : MonoBehaviour
         shakenCamera.localPosition = restPosition;
     }
 
+    void OnDisable() => Stop();
+
     void Update()
     {
         if (playing)

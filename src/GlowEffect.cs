@@ -11,10 +11,17 @@ public class GlowEffect : MonoBehaviour
     public float glowDuration = 1f;
 
     private Coroutine glowCoroutine;
+    private float wakeLightIntensity;
+
+    void Awake()
+    {
+        if (lightGo != null)
+            wakeLightIntensity = lightGo.intensity;
+    }
 
     /// <summary>
     /// (Re)starts one pulse: the emission falls from maxGlowIntensity to minGlowIntensity and the
-    /// light from its intensity at the start to 0.
+    /// light from the larger of its intensity on waking and at the start to 0.
     /// </summary>
     public void StartGlow()
     {
@@ -26,7 +33,7 @@ public class GlowEffect : MonoBehaviour
 
     private IEnumerator Glow()
     {
-        float startLightIntensity = lightGo != null ? lightGo.intensity : 0f;
+        float startLightIntensity = lightGo != null ? Mathf.Max(wakeLightIntensity, lightGo.intensity) : 0f;
         float elapsed = 0f;
 
         while (elapsed < glowDuration)

@@ -195,6 +195,7 @@ public class PuzzleTests
             var button = Engine.Add<GlowingButton>("Glow " + i, part);
             button.glow = button.gameObject.AddComponent<GlowEffect>();
             button.glow.glowRenderer = button.gameObject.AddComponent<MeshRenderer>();
+            button.glow.lightGo = button.gameObject.AddComponent<Light>();
             button.audioSource = button.gameObject.AddComponent<AudioSource>();
             button.audioSource.clip = AudioClip.Create("Tone", 4410, 1, 44100, false);
             return button;
@@ -215,6 +216,7 @@ public class PuzzleTests
         foreach (int index in sequence) Engine.Click(simon.colorButtons[index]);
         Assert.True(simon.isFinished && door.isFinished);
         Assert.True(simon.colorButtons[sequence[1]].audioSource.isPlaying);
+        Assert.True(simon.colorButtons[sequence[1]].glow.lightGo.intensity > 0.9f); // lit again on a later glow
     }
 
     [Fact]

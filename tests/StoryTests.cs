@@ -48,6 +48,7 @@ public class StoryTests
         GameObject part = Engine.Part("Crystal");
         Engine.Box(part, new Vector3(-30f, 5f, 0f), new Vector3(3f, 3f, 3f), trigger: true);
         var crystal = Ending<CrystalExplosionCinematic>(part, 1);
+        part.transform.SetParent(GameObject.Find("Map container").transform);
         part.SetActive(true);
         scene.player.GetComponent<Rigidbody>().isKinematic = true;
         scene.player.transform.position = part.transform.position;
@@ -61,6 +62,7 @@ public class StoryTests
 
         Assert.Equal("Forest", Gamecontroller.Singleton.currentBiome.Name);
         Assert.Equal("You entered : The Forest", Big());
+        Assert.Equal(rest, cam.localPosition);
         ProgressionPath leg = Saved().savedPaths.Single(p => p.nextStoryID == "The Forest");
         Assert.Equal("The Quarry", leg.previousStoryID);
         Assert.InRange(leg.timeToComplete, 6.5f, 8f);

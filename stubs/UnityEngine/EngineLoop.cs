@@ -255,7 +255,7 @@ namespace UnityEngine
             if (!obj) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy) Deactivate(go);
+                foreach (GameObject child in Tree(go).ToList()) Deactivate(child);
                 foreach (GameObject child in Tree(go).Reverse())
                     foreach (Component c in child.components.ToList())
                         if (c.awoken) Send(c, "OnDestroy");
