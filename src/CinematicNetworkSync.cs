@@ -27,8 +27,8 @@ public class CinematicNetworkSync : NetworkBehaviour
         if (NetworkManager == null || !NetworkManager.IsListening)
             return;
 
-        isActivated.Value = true;
         activateClientRpc();
+        isActivated.Value = cinematic.isFinished;
     }
 
     [ServerRpc(RequireOwnership = false)]
@@ -37,8 +37,8 @@ public class CinematicNetworkSync : NetworkBehaviour
         if (NetworkManager == null || !NetworkManager.IsListening)
             return;
 
-        isActivated.Value = false;
         desactivateClientRpc();
+        isActivated.Value = cinematic.isFinished;
     }
 
     [ClientRpc]

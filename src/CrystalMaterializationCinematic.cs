@@ -39,7 +39,9 @@ public class CrystalMaterializationCinematic : Cinematic
 
     public override void FinishedState()
     {
-        
+        secondGlowGo.SetActive(true);
+        jumpPad.isActive = true;
+        secondJumpPad.isActive = true;
     }
 
     IEnumerator PlayEffect()

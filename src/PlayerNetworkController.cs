@@ -94,7 +94,7 @@ public class PlayerNetworkController : NetworkBehaviour
         if (NetworkManager.Singleton.LocalClientId != clientId)
             return;
 
-        SuperMapController.Singleton.gameSeed = gameSeed;
+        SuperMapController.Singleton.gameSeed = storyId == 0 ? gameSeed - 1 : gameSeed; // RegenerateMap steps the seed on story 0
         SuperMapController.Singleton.storyId = storyId;
         SuperMapController.Singleton.platformSettingsId = platformSettingsId;
         
@@ -125,7 +125,7 @@ public class PlayerNetworkController : NetworkBehaviour
         if (IsServer)
             return;
 
-        SuperMapController.Singleton.gameSeed = gameSeed;
+        SuperMapController.Singleton.gameSeed = storyId == 0 ? gameSeed - 1 : gameSeed; // RegenerateMap steps the seed on story 0
         SuperMapController.Singleton.storyId = storyId;
         SuperMapController.Singleton.platformSettingsId = platformSettingsId;
         

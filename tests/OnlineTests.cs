@@ -114,6 +114,17 @@ public class OnlineTests
         Assert.Equal(seed, SuperMapController.Singleton.gameSeed); // the host does not remake its own map
         NetworkManager.Singleton.SimulateRemoteClient(5, false);
         Assert.Equal("Client 5 leaved", Small());
+
+        Vector3[] Platforms() => Object.FindObjectsByType<Transform>(FindObjectsSortMode.InstanceID).Where(t => t.name == "Platform(Clone)").Select(t => t.position).ToArray();
+        Vector3[] hostPlatforms = Platforms();
+        Program.Run(scene, new[] { "leave" });
+        Program.Run(scene, new[] { "join", PlayerPrefs.GetString("JoinCode") });
+        EngineLoop.Run(0.5f);
+        Assert.NotEqual(hostPlatforms, Platforms());
+        typeof(PlayerNetworkController).GetMethod("mapInfosSharingClientRpc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(Gamecontroller.Singleton.player.GetComponent<PlayerNetworkController>(), new object[] { NetworkManager.Singleton.LocalClientId, seed, 0, 0 });
+        EngineLoop.Run(0.5f);
+        Assert.Equal(hostPlatforms, Platforms()); // the newcomer builds the host's map
     }
 
     [Fact]
@@ -195,9 +206,15 @@ public class OnlineTests
             p.screenPriceText = Engine.Add<TextMeshProUGUI>("Price", shop);
             p.screenCheckMark = Engine.Part("Check", shop);
             p.screenError = Engine.Part("Error", shop);
-            p.MoneyAmmount = 20;
+            p.MoneyAmmount = 40;
             p.activatedCinematics = p.DirectActivatedCinematics = new Cinematic[0];
         });
+        Engine.Click(paid.payingInteractable);
+        NetworkObject shopObject = shop.GetComponent<NetworkObject>();
+        shopObject.Despawn(false);
+        shopObject.Spawn(); // as a peer that joins late
+        Assert.False(paid.isFinished); // refused: 35 is short of 40
+        paid.MoneyAmmount = 20;
         Engine.Click(paid.payingInteractable);
         Assert.True(paid.isFinished);
         Assert.Equal(15, Gamecontroller.Singleton.money);
@@ -216,7 +233,7 @@ public class OnlineTests
             plug.AddComponent<Rigidbody>().useGravity = false;
             plug.AddComponent<PlugType>().PlugTypeName = "Power";
             plug.AddComponent<NetworkObject>();
-            Engine.Part("Item", plug).AddComponent<ItemNetwork>();
+            plug.AddComponent<ItemNetwork>(); // beside the Rigidbody that plugSocketCinematic makes kinematic
             plug.SetActive(true);
             plug.GetComponent<NetworkObject>().Spawn();
             return plug;
@@ -260,6 +277,7 @@ public class OnlineTests
         Assert.True(socket.isFinished);
         Assert.Same(garagePlug.GetComponentInChildren<ItemNetwork>().gameObject, socket.plug);
         Assert.Equal(Color.green, socket.electricityLight.color);
+        Assert.True(garagePlug.GetComponent<Rigidbody>().isKinematic);
     }
 
     [Fact]

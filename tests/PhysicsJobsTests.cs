@@ -79,6 +79,16 @@ public class PhysicsJobsTests
         player.transform.position = new Vector3(40f, 1.5f, 10f);
         EngineLoop.Run(0.04f);
         Assert.True(player.linearVelocity.y > 10f);
+
+        Program.Run(scene, new[] { "host" }); // a peer that joins once the server has it formed
+        level.AddComponent<Unity.Netcode.NetworkObject>().Spawn();
+        cinematic.cinematicNetworkSync = level.AddComponent<CinematicNetworkSync>();
+        cinematic.cinematicNetworkSync.askActivationServerRpc();
+        cinematic.isFinished = cinematic.jumpPad.isActive = cinematic.secondJumpPad.isActive = false;
+        cinematic.secondGlowGo.SetActive(false);
+        level.GetComponent<Unity.Netcode.NetworkObject>().Despawn(false);
+        level.GetComponent<Unity.Netcode.NetworkObject>().Spawn();
+        Assert.True(cinematic.isFinished && cinematic.jumpPad.isActive && cinematic.secondJumpPad.isActive && cinematic.secondGlowGo.activeSelf);
     }
 
     [Theory]
