@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>Runs the main scene's frames and reads typed commands until quit or the end of input.</summary>
 public static class Program
 {
-    const string Help = "commands: wait S | hold KEY S | press KEY | look DX DY | click NAME | screen | host | join CODE | leave | progress | reset-progress | quit";
+    const string Help = "commands: wait S | hold KEY[+KEY] S | press KEY | look DX DY | click NAME | screen | host | join CODE | leave | progress | reset-progress | quit";
 
     public static void Main()
     {
@@ -48,9 +48,10 @@ public static class Program
                 EngineLoop.Run(Number(words[1]));
                 break;
             case "hold":
-                EngineLoop.PressKey(Key(words[1]));
+                KeyCode[] keys = words[1].Split('+').Select(Key).ToArray();
+                foreach (KeyCode key in keys) EngineLoop.PressKey(key);
                 EngineLoop.Run(Number(words[2]));
-                EngineLoop.ReleaseKey(Key(words[1]));
+                foreach (KeyCode key in keys) EngineLoop.ReleaseKey(key);
                 EngineLoop.Frame();
                 break;
             case "press":

@@ -112,8 +112,8 @@ public class NeonLightFlicker : MonoBehaviour
             neonLight.intensity = normalIntensity;
         }
 
-        // Ensure buzz is still playing, unless the light went off during the burst
-        if (buzzSource != null && !buzzSource.isPlaying && neonLight.enabled)
+        // Ensure buzz is still playing
+        if (buzzSource != null && !buzzSource.isPlaying)
         {
             buzzSource.UnPause();
         }

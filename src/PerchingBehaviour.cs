@@ -356,7 +356,7 @@ Vector3 GetRandomDirection()
         foreach (Collider collider in nearbyColliders)
         {
             // Only the tag of the collider itself is checked, not that of its parents.
-            if (collider.CompareTag("Player"))
+            if (collider.CompareTag("MainPlayer"))
             {
                 return true;
             }

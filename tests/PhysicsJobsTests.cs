@@ -146,6 +146,13 @@ public class PhysicsJobsTests
         EngineLoop.Run(1f);
         Assert.True(anim.GetBool("flying"));
         Assert.NotEqual(perch, first.position);
+
+        for (int i = 0; i < 500 && (anim.GetBool("flying") || anim.GetBool("landing")); i++) EngineLoop.Frame(); // perched again
+        GameObject player = Engine.Part("Player", active: true);
+        player.tag = "MainPlayer";
+        Engine.Box(player, first.position + new Vector3(3f, 0f, 0f), Vector3.one); // within startledRadius
+        EngineLoop.Frame();
+        Assert.True(anim.GetBool("flying"));
     }
 
     [Fact]

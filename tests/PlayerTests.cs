@@ -15,23 +15,19 @@ public class PlayerTests
         EngineLoop.Frame();
         Assert.Equal(Vector3.right, movement.orientation.forward);
 
-        float Speed(KeyCode modifier)
+        float Speed(string keys)
         {
             body.transform.position = new Vector3(-4f, 1f, 0f);
             body.linearVelocity = Vector3.zero;
-            EngineLoop.PressKey(modifier);
-            EngineLoop.PressKey(KeyCode.W);
-            EngineLoop.Run(0.4f);
-            EngineLoop.ReleaseKey(KeyCode.W);
-            EngineLoop.ReleaseKey(modifier);
+            Program.Run(scene, new[] { "hold", keys, "0.4" }); // typed, as at the start
             Assert.Equal(0f, body.linearVelocity.z, 3);
-            return body.linearVelocity.x;
+            return body.transform.position.x + 4f;
         }
-        float walk = Speed(KeyCode.None), sprint = Speed(KeyCode.LeftShift);
+        float walk = Speed("w"), sprint = Speed("w+shift");
         EngineLoop.PressKey(KeyCode.LeftControl);
         EngineLoop.Frame();
         Assert.Equal(0.5f, scene.player.transform.localScale.y);
-        float crouch = Speed(KeyCode.LeftControl);
+        float crouch = Speed("w+ctrl");
         Assert.True(sprint > walk && walk > crouch && crouch > 0f);
         EngineLoop.Frame();
         Assert.Equal(1f, scene.player.transform.localScale.y);
@@ -107,6 +103,10 @@ public class PlayerTests
         pause.PausePlayer(false);
         Assert.True(pause.playerMovement.playerCam.activeSelf && scene.hud.activeSelf);
         Assert.Equal(ShadowCastingMode.ShadowsOnly, pause.meshRenderer.shadowCastingMode);
+
+        Program.Run(scene, new[] { "host" }); // the network player pauses too
+        Program.Run(scene, new[] { "press", "tab" });
+        Assert.True(Gamecontroller.Singleton.player.GetComponent<PlayerController>().pauseMenu.activeSelf);
     }
 
     [Fact]

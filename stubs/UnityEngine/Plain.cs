@@ -152,15 +152,24 @@ namespace UnityEngine
         public bool loop;
         [NonSerialized] bool playing;
         [NonSerialized] float playStarted;
+        [NonSerialized] float? pausedAt;
         [NonSerialized] public int oneShotCount;
 
         public bool isPlaying =>
             playing && (loop || clip == null || Time.time - playStarted < clip.length / Math.Max(Math.Abs(pitch), 0.01f));
 
-        public void Play() { playing = true; playStarted = Time.time; }
-        public void Stop() => playing = false;
-        public void Pause() => playing = false;
-        public void UnPause() => playing = true;
+        public void Play() { playing = true; pausedAt = null; playStarted = Time.time; }
+        public void Stop() { playing = false; pausedAt = null; }
+        public void Pause() { if (playing) pausedAt = Time.time; playing = false; }
+
+        /// <summary>Resumes a paused source where it was; a stopped one stays stopped.</summary>
+        public void UnPause()
+        {
+            if (pausedAt == null) return;
+            playing = true;
+            playStarted += Time.time - pausedAt.Value;
+            pausedAt = null;
+        }
         public void PlayOneShot(AudioClip oneShot) => oneShotCount++;
     }
 
