@@ -2,7 +2,7 @@ using TMPro;
 using Unity.VisualScripting;
 using UnityEngine;
 
-public class BigMysteryCodePuzzle : Cinematic
+public class BigMysteryCodePuzzle : Cinematic, ICodePuzzle
 {
     public string MysteryName;
     public Interactable validateButton; // Single validation button
@@ -48,6 +48,14 @@ public class BigMysteryCodePuzzle : Cinematic
         }
     }
 
+    public int DigitCount => numberSelectors.Length;
+
+    public void SetDigit(int index, int value)
+    {
+        numberSelectors[index].value = value;
+        UpdateDisplay(index);
+    }
+
     public void UpdateDisplay(int index)
     {
         numberSelectors[index].valueDisplay.text = numberSelectors[index].value.ToString();
@@ -63,7 +71,7 @@ public class BigMysteryCodePuzzle : Cinematic
         
     }
 
-    void ValidateLocally()
+    public void ValidateLocally()
     {
         bool isCodeCorrect = true;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using TMPro;
 
-public class CodePuzzle : Cinematic
+public class CodePuzzle : Cinematic, ICodePuzzle
 {
 	public string puzzleID;
 
@@ -60,6 +60,14 @@ public class CodePuzzle : Cinematic
 			networkSync.UpdateDigitServerRpc(index, numberSelectors[index].value);
 	}
 
+    public int DigitCount => numberSelectors.Length;
+
+    public void SetDigit(int index, int value)
+    {
+        numberSelectors[index].value = value;
+        UpdateDisplay(index);
+    }
+
     public void UpdateDisplay(int index)
     {
         numberSelectors[index].valueDisplay.text = numberSelectors[index].value.ToString();
@@ -73,7 +81,7 @@ public class CodePuzzle : Cinematic
 			ValidateLocally();
 	}
 
-	private void ValidateLocally()
+	public void ValidateLocally()
 	{
 		int[] code = LocalPuzzleController.Singleton.GetCode(puzzleID);
 		bool correct = true;

@@ -1,30 +1,35 @@
 using Unity.Netcode;
 using UnityEngine;
 
+// A puzzle of number selectors (CodePuzzle, BigMysteryCodePuzzle, CrystalBigMysteryCodePuzzle)
+// whose digits CodePuzzleNetworkSync keeps in step on every peer.
+public interface ICodePuzzle
+{
+	int DigitCount { get; }
+	void SetDigit(int index, int value);
+	void ValidateLocally();
+}
+
 public class CodePuzzleNetworkSync : NetworkBehaviour
 {
-	private CodePuzzle localPuzzle;
-	private NetworkVariable<int>[] syncedValues;
+	private ICodePuzzle localPuzzle;
+	private NetworkList<int> syncedValues = new NetworkList<int>();
 	public override void OnNetworkSpawn()
 	{
-		localPuzzle = GetComponent<CodePuzzle>();
-		int count = localPuzzle.numberSelectors.Length;
+		localPuzzle = GetComponent<ICodePuzzle>();
+		int count = localPuzzle.DigitCount;
 
-		syncedValues = new NetworkVariable<int>[count];
-		for (int i = 0; i < count; i++)
-		{
-			int index = i;
-			syncedValues[i] = new NetworkVariable<int>(0, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
-			syncedValues[i].OnValueChanged += (oldValue, newValue) => SyncDigit(index, newValue);
-		}
+		if (IsServer)
+			for (int i = syncedValues.Count; i < count; i++)
+				syncedValues.Add(0);
+		syncedValues.OnListChanged += change => SyncDigit(change.Index, change.Value);
 	}
 
 	private void SyncDigit(int index, int newValue)
 	{
 		if (localPuzzle != null)
 		{
-			localPuzzle.numberSelectors[index].value = newValue;
-			localPuzzle.UpdateDisplay(index);
+			localPuzzle.SetDigit(index, newValue);
 		}
 	}
 
@@ -34,8 +39,8 @@ public class CodePuzzleNetworkSync : NetworkBehaviour
 		if (NetworkManager == null || !NetworkManager.IsListening)
 			return;
 
-		if (index >= 0 && index < syncedValues.Length)
-			syncedValues[index].Value = value;
+		if (index >= 0 && index < syncedValues.Count)
+			syncedValues[index] = value;
 	}
 
 	[ServerRpc(RequireOwnership = false)]
@@ -44,21 +49,7 @@ public class CodePuzzleNetworkSync : NetworkBehaviour
 		if (NetworkManager == null || !NetworkManager.IsListening) 
 			return;
 
-		// Validate using authoritative NetworkVariables
-		int[] code = LocalPuzzleController.Singleton.GetCode(localPuzzle.puzzleID);
-		bool correct = true;
-		for (int i = 0; i < code.Length; i++)
-		{
-			if (syncedValues[i].Value != code[i])
-			{
-				correct = false;
-				break;
-			}
-		}
-
-		if (correct)
-			localPuzzle.Activate();
-		else
-			localPuzzle.Desactivate();
+		// The server's selectors follow the authoritative synced values
+		localPuzzle.ValidateLocally();
 	}
 }

@@ -2,7 +2,7 @@ using TMPro;
 using Unity.VisualScripting;
 using UnityEngine;
 
-public class CrystalBigMysteryCodePuzzle : Cinematic
+public class CrystalBigMysteryCodePuzzle : Cinematic, ICodePuzzle
 {
     [System.Serializable]
     public struct Mysteries
@@ -64,6 +64,14 @@ public class CrystalBigMysteryCodePuzzle : Cinematic
         }
     }
 
+    public int DigitCount => numberSelectors.Length;
+
+    public void SetDigit(int index, int value)
+    {
+        numberSelectors[index].value = value;
+        UpdateDisplay(index);
+    }
+
     public void UpdateDisplay(int index)
     {
         numberSelectors[index].valueDisplay.text = numberSelectors[index].value.ToString();
@@ -81,7 +89,7 @@ public class CrystalBigMysteryCodePuzzle : Cinematic
         }
     }
 
-    void ValidateLocally()
+    public void ValidateLocally()
     {
         for (int i = 0; i < mysteries.Length; i++)
         {

@@ -38,13 +38,6 @@ public class MoneyAltarCinematic : Cinematic
         
         if (Gamecontroller.Singleton.money-10 < 0)
             return;
-        if (cinematicNetworkSync!=null)
-        {
-                NetworkGameController.Singleton.askSubtractMoneyServerRpc(10);
-        }else
-        {
-                Gamecontroller.Singleton.money -= 10;
-        }
         // Find a position that hasn't been used
         List<GameObject> availablePositions = new List<GameObject>();
 
@@ -63,6 +56,13 @@ public class MoneyAltarCinematic : Cinematic
         {
             Debug.LogWarning("No available positions to place money.");
             return;
+        }
+        if (cinematicNetworkSync!=null)
+        {
+                NetworkGameController.Singleton.askSubtractMoneyServerRpc(10);
+        }else
+        {
+                Gamecontroller.Singleton.money -= 10;
         }
 
         // Pick a random position from available ones

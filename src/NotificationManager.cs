@@ -13,6 +13,8 @@ public class NotificationManager : MonoBehaviour
     public float smallDisplayTime = 4f;
     
     private Coroutine bigNotificationCoroutine;
+    private Coroutine bigFadeCoroutine;
+    private Coroutine smallNotificationCoroutine;
     private AudioSource audioSource;
     public AudioClip baseAudioClip;
 
@@ -34,7 +36,12 @@ public class NotificationManager : MonoBehaviour
     
     public void ShowSmallNotification(string text)
     {
-        StartCoroutine(ShowSmallNotificationCoroutine(text));
+        if (smallNotificationCoroutine != null)
+        {
+            StopCoroutine(smallNotificationCoroutine);
+        }
+
+        smallNotificationCoroutine = StartCoroutine(ShowSmallNotificationCoroutine(text));
     }
     
     private IEnumerator ShowSmallNotificationCoroutine(string text)
@@ -53,6 +60,7 @@ public class NotificationManager : MonoBehaviour
         if (bigNotificationCoroutine != null)
         {
             StopCoroutine(bigNotificationCoroutine);
+            StopCoroutine(bigFadeCoroutine);
         }
 
         if (audioClip == null && !audioSource.isPlaying)
@@ -73,11 +81,11 @@ public class NotificationManager : MonoBehaviour
         bigNotificationBackground.gameObject.SetActive(true);
         bigNotificationText.text = text;
 
-        yield return StartCoroutine(FadeCoroutine(true, 0.75f));
+        yield return bigFadeCoroutine = StartCoroutine(FadeCoroutine(true, 0.75f));
 
         yield return new WaitForSeconds(bigDisplayTime);
 
-        yield return StartCoroutine(FadeCoroutine(false, 2f));
+        yield return bigFadeCoroutine = StartCoroutine(FadeCoroutine(false, 2f));
 
         bigNotificationBackground.gameObject.SetActive(false);
         bigNotificationText.text = "";

@@ -41,6 +41,7 @@ public class PerchingBehaviour : MonoBehaviour
     private float randomSteerTimer;
     private bool isPerching = false;
     private bool isSearching = false;
+    private Coroutine autoTakeOffCoroutine;
     private GameObject targetPerchingPoint;
     private Vector3 LandingCoordinates = new Vector3();
     private Rigidbody rb;
@@ -102,6 +103,8 @@ public class PerchingBehaviour : MonoBehaviour
         anim.SetBool("landing", false);
         anim.SetBool("perched", false);
         isPerching = false;
+        // This perch's take-off timer ends here; the next perch starts its own.
+        StopCoroutine(autoTakeOffCoroutine);
         // TakeOff is reached only while perched, and isPerching is only set while a target is
         // held.
         targetPerchingPoint.SetActive(true);
@@ -187,7 +190,7 @@ public class PerchingBehaviour : MonoBehaviour
             transform.rotation = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
             transform.position = LandingCoordinates;
             // With the defaults it takes off by itself after 10 to 20 seconds.
-            StartCoroutine(AutoTakeOffTimer(Random.Range(autoTakeOff - autoTakeOffRandomizer, autoTakeOff + autoTakeOffRandomizer)));
+            autoTakeOffCoroutine = StartCoroutine(AutoTakeOffTimer(Random.Range(autoTakeOff - autoTakeOffRandomizer, autoTakeOff + autoTakeOffRandomizer)));
 
         }
     }

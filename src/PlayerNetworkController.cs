@@ -81,7 +81,8 @@ public class PlayerNetworkController : NetworkBehaviour
     }
     private void OnClientDisconnectCallback(ulong clientId)
     {
-        connectionNotificationClientRpc(clientId, false);
+        if (IsServer)
+            connectionNotificationClientRpc(clientId, false);
     }
     
     //every client for themselves, opposed to EveryoneMapInfosSharingClientRpc

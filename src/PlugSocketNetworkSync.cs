@@ -19,7 +19,7 @@ public class PlugSocketNetworkSync : NetworkBehaviour
     {
         if (networkPlug.Value.TryGet(out NetworkObject foundObject))
         {
-            localCinematic.plug = foundObject.gameObject;
+            localCinematic.plug = foundObject.gameObject.GetComponentInChildren<ItemNetwork>().gameObject;
         }
 
         networkPlug.OnValueChanged += OnnetworkPlugChanged;

@@ -32,6 +32,7 @@ public class SourceController : MonoBehaviour
     private float xRotation;
     private float desiredYRot;
     private float h, v;
+    private bool jumpPressed;
 
     void Start()
     {
@@ -56,6 +57,9 @@ public class SourceController : MonoBehaviour
     {
         h = Input.GetAxisRaw("Horizontal");
         v = Input.GetAxisRaw("Vertical");
+        // Read each frame, used at the next physics step
+        if (Input.GetKeyDown(KeyCode.Space))
+            jumpPressed = true;
     }
 
     void Look()
@@ -84,7 +88,9 @@ public class SourceController : MonoBehaviour
         if (Input.GetKey(KeyCode.LeftControl))
             currentMaxSpeed *= crouchSpeedModifier;
 
-        if (Input.GetKeyDown(KeyCode.Space) && grounded)
+        bool jumping = jumpPressed && grounded;
+        jumpPressed = false;
+        if (jumping)
             velocity.y = jumpForce;
 
         if (inputDir != Vector3.zero)
@@ -101,8 +107,8 @@ public class SourceController : MonoBehaviour
 
         velocity.y -= gravity * Time.fixedDeltaTime;
 
-        // Slope resolution
-        if (grounded && OnSlope(out RaycastHit hit))
+        // Slope resolution, but not on the step that jumps off
+        if (grounded && !jumping && OnSlope(out RaycastHit hit))
         {
             velocity = Vector3.ProjectOnPlane(velocity, hit.normal);
         }

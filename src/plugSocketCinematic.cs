@@ -55,7 +55,7 @@ public class plugSocketCinematic : Cinematic
 
     void OnEnable()
     {
-        unPlugButton.isUsable = false;
+        unPlugButton.isUsable = isFinished;
         unPlugButton.ClickedUp += askUnPlug;
         foreach (var garageDoor in garageDoors)
             garageDoor.isActivable = isFinished;

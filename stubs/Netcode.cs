@@ -1,6 +1,7 @@
 // Stand-in for Netcode for GameObjects and its Unity Transport: there is no second machine, so the
 // NetworkManager plays server and clients in this process. RPCs run their method here, network
-// variables raise OnValueChanged, and a host call connects or disconnects another client id.
+// variables and lists raise OnValueChanged and OnListChanged, and a host call connects or
+// disconnects another client id.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -167,6 +168,39 @@ namespace Unity.Netcode
                 T previous = current;
                 current = value;
                 OnValueChanged?.Invoke(previous, value);
+            }
+        }
+    }
+
+    public struct NetworkListEvent<T>
+    {
+        public int Index;
+        public T Value;
+    }
+
+    /// <summary>A list held by the server: each Add or write raises OnListChanged.</summary>
+    public class NetworkList<T>
+    {
+        public delegate void OnListChangedDelegate(NetworkListEvent<T> changeEvent);
+
+        public event OnListChangedDelegate OnListChanged;
+        readonly List<T> items = new List<T>();
+
+        public int Count => items.Count;
+
+        public void Add(T item)
+        {
+            items.Add(item);
+            OnListChanged?.Invoke(new NetworkListEvent<T> { Index = items.Count - 1, Value = item });
+        }
+
+        public T this[int index]
+        {
+            get => items[index];
+            set
+            {
+                items[index] = value;
+                OnListChanged?.Invoke(new NetworkListEvent<T> { Index = index, Value = value });
             }
         }
     }

@@ -55,6 +55,12 @@ public class EnvironmentTests
         EngineLoop.Run(3.5f);
         Assert.Equal("", notifications.bigNotificationText.text);
         Assert.False(notifications.bigNotificationBackground.gameObject.activeSelf);
+
+        notifications.ShowBigNotification("Again", null);
+        EngineLoop.Run(5f);
+        notifications.ShowBigNotification("Once more", null); // while "Again" fades out
+        EngineLoop.Run(2f);
+        Assert.Equal(1f, notifications.bigNotificationText.color.a);
     }
 
     [Fact]

@@ -153,6 +153,28 @@ public class OnlineTests
         Engine.Click(puzzle.validateButton);
         Assert.True(puzzle.isFinished);
         Assert.Equal(Color.green, puzzle.indicatorLight.color);
+
+        GameObject crystalPart = Engine.Part("Crystal code");
+        var crystal = Networked<CrystalBigMysteryCodePuzzle>(crystalPart, p =>
+        {
+            p.networkSync = crystalPart.AddComponent<CodePuzzleNetworkSync>();
+            p.mysteries = new[] { new CrystalBigMysteryCodePuzzle.Mysteries { MysteryName = "Crystal", newStoryId = 3 } };
+            p.superLevelReloader = crystalPart.AddComponent<SuperLevelReloader>();
+            p.validateButton = Engine.Add<Interactable>("Crystal validate", crystalPart);
+            p.indicatorLight = crystalPart.AddComponent<Light>();
+            p.numberSelectors = Enumerable.Range(0, 4).Select(i => new CrystalBigMysteryCodePuzzle.NumberSelector
+            {
+                valueChangeInteractable = Engine.Add<Interactable>("Crystal digit " + i, crystalPart),
+                valueDisplay = Engine.Add<TextMeshProUGUI>("Crystal display " + i, crystalPart),
+            }).ToArray();
+        });
+        EngineLoop.Frame();
+        int[] mystery = BigMysteriesCodeController.Singleton.GetMysteryCode("Crystal");
+        for (int i = 0; i < 4; i++)
+            crystal.networkSync.UpdateDigitServerRpc(i, mystery[i]); // as another peer's clicks
+        Assert.Equal(string.Join("", mystery), string.Join("", crystal.numberSelectors.Select(s => s.valueDisplay.text)));
+        Engine.Click(crystal.validateButton);
+        Assert.Equal(3, crystal.superLevelReloader.newStoryId);
     }
 
     [Fact]
@@ -227,13 +249,14 @@ public class OnlineTests
         GameObject Plug(string name, Vector3 at)
         {
             GameObject plug = Engine.Part(name);
-            plug.tag = "Plug";
-            plug.layer = 10;
-            Engine.Box(plug, at, Vector3.one);
-            plug.AddComponent<Rigidbody>().useGravity = false;
-            plug.AddComponent<PlugType>().PlugTypeName = "Power";
             plug.AddComponent<NetworkObject>();
-            plug.AddComponent<ItemNetwork>(); // beside the Rigidbody that plugSocketCinematic makes kinematic
+            GameObject item = Engine.Part(name + " item", plug);
+            item.tag = "Plug";
+            item.layer = 10;
+            Engine.Box(item, at, Vector3.one);
+            item.AddComponent<Rigidbody>().useGravity = false;
+            item.AddComponent<PlugType>().PlugTypeName = "Power";
+            item.AddComponent<ItemNetwork>(); // beside the Rigidbody that plugSocketCinematic makes kinematic
             plug.SetActive(true);
             plug.GetComponent<NetworkObject>().Spawn();
             return plug;
@@ -275,9 +298,14 @@ public class OnlineTests
         GameObject garagePlug = Plug("Garage plug", new Vector3(-30f, 0f, 0f));
         EngineLoop.Frame();
         Assert.True(socket.isFinished);
-        Assert.Same(garagePlug.GetComponentInChildren<ItemNetwork>().gameObject, socket.plug);
+        GameObject garageItem = garagePlug.GetComponentInChildren<ItemNetwork>().gameObject;
+        Assert.Same(garageItem, socket.plug);
         Assert.Equal(Color.green, socket.electricityLight.color);
-        Assert.True(garagePlug.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(garageItem.GetComponent<Rigidbody>().isKinematic);
+        NetworkObject socketObject = socketPart.GetComponent<NetworkObject>();
+        socketObject.Despawn(false);
+        socketObject.Spawn(); // as a peer that joins late
+        Assert.Same(garageItem, socket.plug);
     }
 
     [Fact]

@@ -363,5 +363,9 @@ public class PuzzleTests
         var bills = part.GetComponentsInChildren<Transform>().Where(t => t.name == "Bill(Clone)").ToList();
         Assert.Equal(2, bills.Select(b => b.position).Distinct().Count());
         Assert.True(altar.isFinished && later.isActivable && direct.isFinished);
+        Gamecontroller.Singleton.money = 20;
+        Engine.Click(altar.payingInteractable);
+        Engine.Click(altar.payingInteractable); // every spot is taken: nothing is paid
+        Assert.Equal(10, Gamecontroller.Singleton.money);
     }
 }
