@@ -94,9 +94,7 @@ public class ProgressionManager : MonoBehaviour
     {
         // Mettrer a jour l'UI ici - montrer un panel qui montre la progression de la partie actuelle
         // génerer les story nodes ici
-        Transform containerTransform = progressionPathContainer.transform;
-
-        foreach (Transform child in containerTransform)
+        foreach (Transform child in progressionPathContainer)
         {
             Destroy(child.gameObject);
         }

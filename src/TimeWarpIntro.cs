@@ -47,14 +47,14 @@ public class TimeWarpIntro : MonoBehaviour
 
             if (colorAdjustments != null)
             {
-                float brightness = Mathf.Lerp(0f, 3f, Mathf.SmoothStep(0.7f, 1.0f, t)); // ✅ Full Brightness
+                float brightness = Mathf.Lerp(0f, 3f, Mathf.SmoothStep(0.7f, 1.0f, t)); // Full Brightness
                 colorAdjustments.postExposure.Override(brightness);
             }
 
             yield return null;
         }
 
-        // ✅ Ensure exact values at the end
+        // Ensure exact values at the end
         if (lensDistortion != null)
             lensDistortion.intensity.Override(0f);
         if (colorAdjustments != null)
