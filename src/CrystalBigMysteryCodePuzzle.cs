@@ -28,7 +28,7 @@ public class CrystalBigMysteryCodePuzzle : Cinematic, ICodePuzzle
     public Color activatedLightColor = Color.green;
     public Color deactivatedLightColor = Color.red;
     public CodePuzzleNetworkSync networkSync;
-    private int isCorrectId = 1;
+    private int nextStoryId = 1;
 
     void Start()
     {
@@ -105,12 +105,12 @@ public class CrystalBigMysteryCodePuzzle : Cinematic, ICodePuzzle
 
             if (allDigitsMatch)
             {
-                isCorrectId = mysteries[i].newStoryId;
+                nextStoryId = mysteries[i].newStoryId;
                 Activate();
                 return;
             }
         }
-        isCorrectId = 1;
+        nextStoryId = 1;
         Desactivate();
     }
 
@@ -128,13 +128,13 @@ public class CrystalBigMysteryCodePuzzle : Cinematic, ICodePuzzle
 
     public override void FinishedState()
     {
-        superLevelReloader.newStoryId = isCorrectId;
+        superLevelReloader.newStoryId = nextStoryId;
         indicatorLight.color = activatedLightColor;
     }
 
     void NotFinishedState()
     {
-        superLevelReloader.newStoryId = isCorrectId;
+        superLevelReloader.newStoryId = nextStoryId;
         indicatorLight.color = deactivatedLightColor;
     }
 }

@@ -17,11 +17,11 @@ public class MoneyAltarCinematic : Cinematic
 
     private Dictionary<GameObject, GameObject> positionToMoney = new Dictionary<GameObject, GameObject>();
     void OnEnable(){
-        foreach (var positionKVP in moneyPositions)
+        foreach (var position in moneyPositions)
         {
-            if (!positionToMoney.ContainsKey(positionKVP))
+            if (!positionToMoney.ContainsKey(position))
             {
-                positionToMoney[positionKVP] = null;
+                positionToMoney[position] = null;
             }
         }
         foreach (Cinematic activate in activatedCinematics)
@@ -41,14 +41,12 @@ public class MoneyAltarCinematic : Cinematic
         // Find a position that hasn't been used
         List<GameObject> availablePositions = new List<GameObject>();
 
-        foreach (var positionKVP in moneyPositions)
+        foreach (var position in moneyPositions)
         {
-            GameObject posGO = positionKVP;
-
             // If no money is placed here, it's an available position
-            if (!positionToMoney.ContainsKey(posGO) || positionToMoney[posGO] == null)
+            if (!positionToMoney.ContainsKey(position) || positionToMoney[position] == null)
             {
-                availablePositions.Add(posGO);
+                availablePositions.Add(position);
             }
         }
         

@@ -58,7 +58,7 @@ public class PlayerNetworkController : NetworkBehaviour
         }
     }
 
-    private void DisconnectPlayer(bool cool)
+    private void DisconnectPlayer(bool wasHost)
     {
         NotificationManager.Singleton.ShowSmallNotification("You have been disconnected from Multiplayer");
         
